@@ -4,10 +4,7 @@ using UnityEngine;
 using System.Reflection;
 using System.Collections.Generic;
 using System;
-using RoR2.UI;
-using RoR2.CharacterAI;
 using RoR2;
-using RoR2.ContentManagement;
 using BepInEx.Logging;
 using MonoMod.RuntimeDetour;
 
