@@ -141,7 +141,7 @@ namespace RoR2
             callbacks?.Invoke();
         }
     }
-    public enum BodyIndex { None = -1 }
+    public enum BodyIndex { }
     public static class BodyCatalog
     {
         public static ResourceAvailability availability;
