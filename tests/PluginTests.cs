@@ -48,8 +48,10 @@ public class PluginTests
         BodyCatalog.SetBodyPrefabs([]);
         BodyCatalog.availability.MakeAvailable();
         var console = new StringWriter();
+        var stdout = Console.Out;
         Console.SetOut(console);
         StartPlugin();
+        Console.SetOut(stdout);
         Assert.Contains("[Warning:Thicc Mul-T] Failed to add \"MUL-T Skin\" skin to \"ToolbotBody\"", console.ToString());
     }
 }
